@@ -25,11 +25,11 @@ namespace MagicalFinder
                 var terminalName = DependencyService.Get<IPlatformUniqueUtility>().GetTerminalName();
                 if (!string.IsNullOrEmpty(terminalName))
                 {
-                    Title = string.Format(Resources.AppResources.IPAddressInfoTitle, terminalName);
+                    Title = string.Format(MagicalFinder.Resources.AppResources.IPAddressInfoTitle, terminalName);
                 }
                 else
                 {
-                    Title = Resources.AppResources.IPAddressInfoTitle2;
+                    Title = MagicalFinder.Resources.AppResources.IPAddressInfoTitle2;
                 }
 
                 // The title is set before InitializeComponent, so any Title the XAML sets would
@@ -47,7 +47,7 @@ namespace MagicalFinder
                 var serialNo = 0;
                 foreach (var networkInterfaceInfomation in NICInfoList)
                 {
-                    string labelText = Resources.AppResources.IPv4AddressLabelText;
+                    string labelText = MagicalFinder.Resources.AppResources.IPv4AddressLabelText;
                     // On WinUI the IPv4Address field may carry an IPv6 address; a colon after the
                     // first character switches the row caption to the IPv6 label. IndexOf returns
                     // -1 when there is no colon and 0 only for a leading colon, so both keep the
@@ -57,7 +57,7 @@ namespace MagicalFinder
                         // Winのみコロン付きのIPv6アドレスを考慮する
                         if (networkInterfaceInfomation.IPv4Address.IndexOf(":") > 0)
                         {
-                            labelText = Resources.AppResources.IPv6AddressLabelText;
+                            labelText = MagicalFinder.Resources.AppResources.IPv6AddressLabelText;
                         }
                     }
 
@@ -100,7 +100,7 @@ namespace MagicalFinder
                     // interface becomes NetworkText formatted with 1.
                     ItemList.Add(new ViewModel
                     {
-                        ContentName = string.Format(Resources.AppResources.NetworkText, ++serialNo),
+                        ContentName = string.Format(MagicalFinder.Resources.AppResources.NetworkText, ++serialNo),
                         IPAddressLabel = labelText,
                         NICName = networkInterfaceInfomation.NICName,
                         IPv4Address = networkInterfaceInfomation.IPv4Address,

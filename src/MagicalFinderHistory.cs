@@ -79,6 +79,19 @@ namespace MagicalFinder
         public bool APFP_IPv4Visible;
         public bool APFP_IPv6Visible;
 
+        //一覧表示用の値（受信データから求める）
+        public ImageSource APFP_ImageDataFile => ImageSource.FromFile(APFP_DeviceIconFile);
+        public string? APFP_WorkGroupName => APFP_DeviceWorkGroup;
+        public bool APFP_WorkGroupVisiblity => !string.IsNullOrEmpty(APFP_DeviceWorkGroup);
+        public string ShowIPv4Address => apfp_dev_addr;
+        public bool IPv4AddressVisiblity => APFP_IPv4Visible;
+        /// <summary>
+        /// The global address when the device has one set, else its link-local address.
+        /// </summary>
+        public string ShowIPv6Address => string.IsNullOrEmpty(apfp_ipv6_global_addr) || apfp_ipv6_global_addr.StartsWith("::/") ? apfp_ipv6_link_local_addr : apfp_ipv6_global_addr;
+        public bool IPv6AddressVisiblity => APFP_IPv6Visible && apfp_ipv6_on;
+        public string APFP_MACAddress => apfp_mac;
+
         //コンストラクタ
         public FindDeviceInfo(string IPv4Address, string IPv6Address, bool IPv6Support, bool ProtocolVer2, ushort SendPortNumber, ushort RecvPortNumber, APFPStruct DeviceData)
         {

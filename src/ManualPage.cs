@@ -14,7 +14,7 @@ public class ManualPage : ContentPage
         DependencyService.Get<ILoggingService>().Debug("START", GetType().Name, ".ctor");
         try
         {
-            Title = Resources.AppResources.HelpTitlleText;
+            Title = MagicalFinder.Resources.AppResources.HelpTitlleText;
             // iOS gets a 20-unit top inset so content clears the status bar; other platforms use
             // none.
             if (DeviceInfo.Platform == DevicePlatform.iOS)

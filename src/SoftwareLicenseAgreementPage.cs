@@ -14,7 +14,7 @@ internal class SoftwareLicenseAgreementPage : ContentPage
         DependencyService.Get<ILoggingService>().Debug("START", GetType().Name, ".ctor");
         try
         {
-            Title = Resources.AppResources.SowtwareTOSText;
+            Title = MagicalFinder.Resources.AppResources.SowtwareTOSText;
             if (DeviceInfo.Platform == DevicePlatform.iOS)
             {
                 Padding = new Thickness(0, 20, 0, 0);

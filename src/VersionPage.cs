@@ -22,6 +22,22 @@ public partial class VersionPage : ContentPage
         /// from repeated taps before the first page is shown.
         /// </summary>
         private bool PushedNextPage;
+
+        public VersionPage()
+        {
+            DependencyService.Get<ILoggingService>().Info("START", this.GetType().Name, ".ctor");
+            try
+            {
+                InitializeComponent();
+                AppIcon.Source = ImageSource.FromFile("appicon.png");
+                CheckBoxAgreement.IsChecked = Microsoft.Maui.Storage.Preferences.Default.Get("firebase_Agreement", false);
+            }
+            catch (Exception ex)
+            {
+                DependencyService.Get<ILoggingService>().Error(ex.ToString(), this.GetType().Name, ".ctor");
+            }
+            DependencyService.Get<ILoggingService>().Info("END", this.GetType().Name, ".ctor");
+        }
         protected override void OnAppearing()
         {
             DependencyService.Get<ILoggingService>().Info("START", this.GetType().Name, "OnAppearing");

@@ -345,6 +345,19 @@ class PlatformUniqueUtility : IPlatformUniqueUtility
         return Android.OS.Build.Model;
     }
 
+    /// <summary>
+    /// Location access only gates the search on iOS; Android always allows it.
+    /// </summary>
+    public uint AllowLocateEnable()
+    {
+        return 0;
+    }
+
+    public void OpenSettingUrl()
+    {
+        //iOSのみ設定アプリを開く
+    }
+
     public void SetAnalyticsCollectionEnabled(bool IsEnable)
     {
         // MainActivity must have set firebaseAnalytics before this is called.
