@@ -184,7 +184,8 @@ public class ReceivePacket : IDisposable
     /// <param name="data">バイナリデータ</param>
     private void SetAPFPStructList(byte[] data)
     {
-        // Unknown opcodes are ignored. Multi-byte fields are big-endian: BitConverter reads host
+        // Requests and discovery replies (whose op is the device type) are parsed; other opcodes
+        // are ignored. Multi-byte fields are big-endian: BitConverter reads host
         // order and NetworkToHostOrder swaps it, so bytes 1F 90 at offset 26 give port 8080.
         byte Opcode = data[0];
 
@@ -196,6 +197,8 @@ public class ReceivePacket : IDisposable
             case 0x04://UnLock
             case 0x08://Device Region
             case 0x09://Set Device Region
+            case 0x01: case 0x05: case 0x06: case 0x07://Discovery reply (device type)
+            case >= 0x10 and <= 0x1D://Discovery reply (device type)
 
                 APFPStruct stApfp = new APFPStruct();
 

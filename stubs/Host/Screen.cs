@@ -119,7 +119,13 @@ public sealed class Screen
                 return;
         }
         foreach (var child in ((IVisualTreeElement)element).GetVisualChildren())
+        {
+            // A grid row of height 0 hides what stands in it.
+            if (element is Grid grid && child is BindableObject b && Grid.GetRow(b) < grid.RowDefinitions.Count
+                && grid.RowDefinitions[Grid.GetRow(b)].Height is { IsAbsolute: true, Value: 0 })
+                continue;
             Walk(page, child as IView, sb, indent);
+        }
     }
 
     static string NameOf(Page page, Element element)
