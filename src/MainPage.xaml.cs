@@ -253,6 +253,8 @@ namespace MagicalFinder
 
                 Navigation.PushAsync(new DeviceInformationPage(selectDevice.First()));
                 PushedNextPage = true;
+                // The device's page talks to it on the search's reply ports, so the search stops.
+                FindingCancel = true;
             }
             catch (Exception ex)
             {
@@ -289,6 +291,8 @@ namespace MagicalFinder
 
                 Navigation.PushAsync(new DeviceInformationPage(selectDevice.First()));
                 PushedNextPage = true;
+                // The device's page talks to it on the search's reply ports, so the search stops.
+                FindingCancel = true;
             }
             catch (Exception ex)
             {

@@ -360,8 +360,9 @@ class PlatformUniqueUtility : IPlatformUniqueUtility
 
     public void SetAnalyticsCollectionEnabled(bool IsEnable)
     {
-        // MainActivity must have set firebaseAnalytics before this is called.
-        MainActivity.firebaseAnalytics.SetAnalyticsCollectionEnabled(IsEnable);
+        // The first page is built in the application's OnCreate, before MainActivity has set
+        // firebaseAnalytics, so the instance is fetched here when it is not set yet.
+        (MainActivity.firebaseAnalytics ?? Firebase.Analytics.FirebaseAnalytics.GetInstance(Application.Context)).SetAnalyticsCollectionEnabled(IsEnable);
     }
 
     /// <summary>

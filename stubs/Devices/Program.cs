@@ -51,6 +51,8 @@ public class Device
     /// <summary>The session key of the open login, or null.</summary>
     public byte[] Session;
     public byte[] Nonce;
+    public (byte, uint, string)? LastRequest;
+    public byte[] LastReply;
 }
 
 public class Lan
@@ -58,6 +60,7 @@ public class Lan
     const int FixedSize = 132;
     readonly List<Device> devices;
     readonly object sync = new();
+    byte[] lastSent;
 
     public Lan(List<Device> devices) { this.devices = devices; }
 
@@ -105,6 +108,14 @@ public class Lan
             var target = devices.FirstOrDefault(d => d.Mac.Equals(mac, StringComparison.OrdinalIgnoreCase));
             if (target == null)
                 return;
+            // The app sends each request three times: a repeat gets the same answer again.
+            var key = (op, Xid(data), Mac(data, 8));
+            if (target.LastRequest == key)
+            {
+                Send(client, target.LastReply, replyTo, $"{target.Name}: the same answer to a repeated request");
+                return;
+            }
+            target.LastRequest = key;
             switch (op)
             {
                 case 3: Auth(client, target, data, tags, replyTo); break;
@@ -114,6 +125,7 @@ public class Lan
                     Send(client, Reply(target, data, 0, null), replyTo, $"{target.Name}: unlocked, status 0");
                     break;
             }
+            target.LastReply = lastSent;
         }
     }
 
@@ -310,6 +322,7 @@ public class Lan
 
     void Send(UdpClient client, byte[] reply, IPEndPoint to, string what)
     {
+        lastSent = reply;
         client.Send(reply, reply.Length, to);
         Console.WriteLine($"  -> {to}: {what}");
     }

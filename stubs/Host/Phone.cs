@@ -20,6 +20,7 @@ public sealed class PhoneApp
     /// <summary>The alert on the screen, waiting for one of its buttons.</summary>
     internal (Page Page, AlertArguments Args, TaskCompletionSource<bool> Result)? Alert;
 
+    static readonly FieldInfo HasAppeared = typeof(Page).GetField("_hasAppeared", BindingFlags.Instance | BindingFlags.NonPublic);
     IMauiContext context;
     Page shown;
     object activity;
@@ -86,8 +87,14 @@ public sealed class PhoneApp
     {
         if (Window == null)
             return;
-        if (Window.Page is NavigationPage nav && nav.Handler == null)
-            nav.Handler = new ScreenHandler(context);
+        if (Window.Page is NavigationPage nav)
+        {
+            nav.Handler ??= new ScreenHandler(context);
+            // The navigation page itself never counts as appeared, so that MAUI does not fire
+            // Appearing in the middle of a navigation call: the pages appear below, after the
+            // tapping handler has returned, as on a device.
+            HasAppeared.SetValue(nav, false);
+        }
         var page = CurrentPage;
         if (page != shown)
         {
