@@ -18,7 +18,7 @@ public sealed class PhoneApp
     public string LogFile { get; }
 
     /// <summary>The alert on the screen, waiting for one of its buttons.</summary>
-    internal (Page Page, AlertArguments Args, TaskCompletionSource<bool> Result)? Alert;
+    public (Page Page, AlertArguments Args, TaskCompletionSource<bool> Result)? Alert;
 
     static readonly FieldInfo HasAppeared = typeof(Page).GetField("_hasAppeared", BindingFlags.Instance | BindingFlags.NonPublic);
     IMauiContext context;

@@ -9,7 +9,8 @@
 set -euo pipefail
 root="$(cd "$(dirname "$0")/../.." && pwd)"
 phone=mf-phone devices=mf-devices alone=mf-alone
-devices_log="${DEVICES_LOG:-$root/devices.log}"
+export DEVICES_LOG="${DEVICES_LOG:-$root/devices.log}"
+devices_log="$DEVICES_LOG"
 devices_pid=
 
 cleanup() {
