@@ -82,7 +82,9 @@ public sealed class PhoneFixture
 
     public void OpenDevice(string mac)
     {
+        // A fresh search, so that the device shows what it has now.
         BackToList();
+        Do("tap Update");
         Do($"row {Row(mac)}");
         WaitFor("[DeviceInformationPage]");
     }
