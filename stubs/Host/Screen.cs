@@ -20,7 +20,8 @@ public sealed class Screen
   pick <x:Name> <item text>       choose a picker item
   check <x:Name>                  flip a check box
   answer <button>                 answer the alert
-  password <text> / dialog <button> [text]   the password dialog
+  password <text>                 types into the password dialog and presses OK
+  dialog <button> [text]          presses a password dialog button
   link <url>                      follow a link in the web view
   back | sleep | resume | show | quit";
 
@@ -177,7 +178,7 @@ public sealed class Screen
             case "help": return Help;
             case "sleep": phone.Sleep(); return "slept";
             case "resume": phone.Resume(); return "resumed";
-            case "password": return Phone.AnswerDialog(Phone.Dialog?.ButtonTexts.First(), rest) ? "ok" : "no dialog";
+            case "password": return phone.Ui.Run(() => Phone.AnswerDialog(Phone.Dialog?.ButtonTexts.First(), rest)) ? "ok" : "no dialog";
             case "dialog":
                 var d = rest.Split(' ', 2);
                 return phone.Ui.Run(() => Phone.AnswerDialog(d[0], d.Length > 1 ? d[1] : null)) ? "ok" : "no such dialog button";

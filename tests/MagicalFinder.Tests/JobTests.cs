@@ -41,8 +41,9 @@ public class JobTests
         Assert.Contains("Software licence agreement", phone.FirstScreen);
 
         var home = Directory.CreateTempSubdirectory("phone-").FullName;
-        var first = RunHost(home, "sleep 2000\nanswer OK\ncheck CheckBoxAgreement\ntap Agree\nsleep 1000\nshow\nquit");
+        var first = RunHost(home, "sleep 2000\nanswer OK\nspan privacy policy\ncheck CheckBoxAgreement\ntap Agree\nsleep 1000\nshow\nquit");
         Assert.Contains("[UserAgreementPage]", first);
+        Assert.Contains("[browser] http://www.draleno.jp/privacy/", first);
         Assert.Contains("[analytics] collection off", first);
         var later = RunHost(home, "sleep 2000\nshow\nquit");
         Assert.DoesNotContain("UserAgreementPage", later);
@@ -123,6 +124,9 @@ public class JobTests
         phone.WaitFor("[IPSettingPage]");
         Assert.Contains("NAS01@WORKGROUP: logged in (digest)", phone.DevicesLog);
 
+        phone.Login(Lan.Router, "wrong");
+        phone.WaitFor("[alert]  | The password is wrong.");
+        phone.Do("answer OK");
         phone.Login(Lan.Router, "router-pass");
         phone.WaitFor("[IPSettingPage]");
         Assert.Contains("ROUTER01: logged in (legacy)", phone.DevicesLog);

@@ -69,13 +69,7 @@ public sealed class PhoneFixture
     /// <summary>The list row of the device with this MAC, once the search has listed it.</summary>
     public int Row(string mac)
     {
-        // A search stopped by opening a device may have left it out: search again.
-        var text = Wait(s => s.Contains(mac) || !s.Contains("Searching for devices..."));
-        if (!text.Contains(mac))
-        {
-            Do("tap Update");
-            text = WaitFor(mac);
-        }
+        var text = WaitFor(mac);
         var line = text.Split('\n').First(l => l.Contains(mac));
         return int.Parse(line.Substring(line.IndexOf("[row ") + 5).Split(']')[0]);
     }
@@ -85,6 +79,7 @@ public sealed class PhoneFixture
         // A fresh search, so that the device shows what it has now.
         BackToList();
         Do("tap Update");
+        WaitFor("Searching for devices...");
         Do($"row {Row(mac)}");
         WaitFor("[DeviceInformationPage]");
     }
