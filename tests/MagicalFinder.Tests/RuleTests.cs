@@ -295,6 +295,11 @@ public class RuleTests
         Assert.Contains("NAS01@WORKGROUP: set up: flags 1, ", sent);
         Assert.Contains(", IPv6 4 ", sent);
         Assert.Contains(", DNS 2 ", sent);
+        // Without the login's session key the device refuses, and the page gets its status.
+        var refused = SettingsPage(Device(Data(flags: 0)), "0123456789ABCDEF0123456789ABCDEF");
+        var answer = phone.App.Ui.Run(() => (Task<CommunicationHelper.NetworkSetupResult>)Call(refused, "NetworkParametersChange")).GetAwaiter().GetResult();
+        Assert.Equal((true, (byte)1), (answer.SetupSuccess, answer.AuthStatus));
+        Assert.Contains("setup refused", phone.DevicesLog.Substring(log));
         // Back as the data file has it: DHCP on, static IPv6.
         sent = Send(d => { }, v => v.IPv6AddressIndex = 1);
         Assert.Contains("flags 0, 198.51.100.21/255.255.255.0 gw 198.51.100.1, IPv6 1 fd00::21/64", sent);
