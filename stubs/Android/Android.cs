@@ -127,10 +127,8 @@ namespace Android.App
         internal readonly List<(string Text, EventHandler<Android.Content.DialogClickEventArgs> Handler)> Buttons = new();
         internal Android.Content.IDialogInterfaceOnDismissListener DismissListener;
 
-        public string ScreenTitle => Title;
         public string ScreenMessage => Message;
         public IEnumerable<string> ButtonTexts => Buttons.Select(b => b.Text);
-        public bool HasTextField => View is Android.Widget.EditText;
 
         public void Show()
         {
@@ -292,7 +290,6 @@ namespace Android.Net.Wifi
         {
             bool counted = true;
             int held;
-            public bool IsHeld => held > 0;
             public void SetReferenceCounted(bool refCounted) { counted = refCounted; }
             public void Acquire() { held = counted ? held + 1 : 1; }
             public void Release()

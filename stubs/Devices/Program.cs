@@ -29,7 +29,6 @@ public class Tag
 
 public class Device
 {
-    public string What { get; set; }
     public byte Op { get; set; }
     public bool V2 { get; set; }
     public string Name { get; set; }
