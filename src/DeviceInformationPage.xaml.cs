@@ -44,7 +44,7 @@ public partial class DeviceInformationPage : ContentPage
                 IPv4DNSDHCP = ConvertIPv4DNSSetFlagString(SelectedDevice.apfp_ipv4_dns_set_flag),
                 IPv4PrimaryDNSServerAddress = SelectedDevice.apfp_ipv4_dns_primary_dns_addr,
                 IPv4SecondaryDNSServerAddress = SelectedDevice.apfp_ipv4_dns_secondary_dns_addr,
-                IPv6Visible = SelectedDevice.APFP_IPv6Visible && SelectedDevice.apfp_ipv6_on,
+                IPv6Visible = SelectedDevice.IPv6AddressVisiblity,
                 IPv6DHCP = ConvertIPv6SetFlagString(SelectedDevice.apfp_ipv6_set_flag, autoIPv6Only),
                 IPv6LinkLocalAddress = SelectedDevice.apfp_ipv6_link_local_addr,
                 IPv6GlobalAddress = SelectedDevice.apfp_ipv6_global_addr,

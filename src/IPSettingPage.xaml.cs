@@ -142,7 +142,7 @@ public partial class IPSettingPage : ContentPage
 		m_ViewData.IPv4SecondaryDNSServerAddress = SelectedDevice.apfp_ipv4_dns_secondary_dns_addr;
 
 		// IPv6
-		m_ViewData.IPv6Visible = SelectedDevice.APFP_IPv6Visible && SelectedDevice.apfp_ipv6_on;
+		m_ViewData.IPv6Visible = SelectedDevice.IPv6AddressVisiblity;
 		m_ViewData.IPv6LinkLocalAddress = SelectedDevice.apfp_ipv6_link_local_addr;
 		m_ViewData.IPv6DHCPVisible = m_ViewData.IPv6Visible;
 		m_ViewData.IPv6DHCPEnable = true;

@@ -14,7 +14,7 @@ public sealed class PhoneApp
 {
     public UiThread Ui { get; } = new();
     public Window Window { get; private set; }
-    public string Home { get; }
+    readonly string home;
     public string LogFile { get; }
 
     /// <summary>The alert on the screen, waiting for one of its buttons.</summary>
@@ -28,9 +28,9 @@ public sealed class PhoneApp
 
     public PhoneApp(string home)
     {
-        Home = Path.GetFullPath(home);
-        Directory.CreateDirectory(Home);
-        LogFile = Path.Combine(Home, "phone.log");
+        this.home = Path.GetFullPath(home);
+        Directory.CreateDirectory(this.home);
+        LogFile = Path.Combine(this.home, "phone.log");
     }
 
     public Page CurrentPage
@@ -50,7 +50,7 @@ public sealed class PhoneApp
         // LoggingService writes to Trace, which on Android lands in logcat; here in a file.
         Trace.Listeners.Add(new TextWriterTraceListener(new StreamWriter(LogFile, true) { AutoFlush = true }));
         DispatcherProvider.SetCurrent(Ui);
-        Essentials.Install(Path.Combine(Home, "preferences.json"));
+        Essentials.Install(Path.Combine(home, "preferences.json"));
         Phone.Changed += () => Ui.Dispatch(() => { });
         Ui.Idle += OnIdle;
 
