@@ -67,13 +67,12 @@ public class JobTests
     public void WithoutANetworkTheSearchSaysNotConnected()
     {
         var home = Directory.CreateTempSubdirectory("phone-").FullName;
-        File.WriteAllText(Path.Combine(home, "preferences.json"), "{\"license_Publish_Num\":1,\"firebase_Agreement\":false}");
         var ns = "mf-alone-test";
         Process.Start("ip", $"netns add {ns}").WaitForExit();
         try
         {
             Process.Start("ip", $"-n {ns} link set lo up").WaitForExit();
-            var output = RunHost(home, "sleep 3000\nshow\nquit", ns);
+            var output = RunHost(home, "sleep 2000\nanswer OK\ntap Agree\nsleep 3000\nshow\nquit", ns);
             Assert.Contains("not connected to a network", output);
         }
         finally
