@@ -95,7 +95,7 @@ public class Lan
         {
             if (op == 0)
             {
-                foreach (var device in devices.Where(d => d.V2 || !v2Port))
+                foreach (var device in devices)
                 {
                     bool v2 = clientPort != null && device.V2;
                     if (v2Port && !v2)
