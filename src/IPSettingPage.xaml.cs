@@ -586,11 +586,11 @@ public partial class IPSettingPage : ContentPage
 				IPv6_ConfigurationType = 3;
 			}
 		}
-		// With apfp_ipv6_cfg 5 and set flag 4, the default branch shows the AutoIP item at index
-		// 2, which is sent as type 4.
-		if (SelectedDevice.apfp_ipv6_cfg == 5)
+		// Where the constructor's default branch shows the AutoIP item at index 2 (auto IPv6 only
+		// or set flag 4), it is sent as type 4.
+		if (SelectedDevice.apfp_ipv6_cfg != 2 && SelectedDevice.apfp_ipv6_cfg != 3 && SelectedDevice.apfp_ipv6_cfg != 4)
 		{
-			if (SelectedDevice.apfp_ipv6_set_flag == 4)
+			if (DependencyService.Get<IAPFPUtility>().GetAutoIPv6Only(SelectedDevice.apfp_op) || SelectedDevice.apfp_ipv6_set_flag == 4)
 			{
 				if (m_ViewData.IPv6AddressIndex == 2)
 				{

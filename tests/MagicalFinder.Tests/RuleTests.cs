@@ -295,6 +295,9 @@ public class RuleTests
         Assert.Contains("NAS01@WORKGROUP: set up: flags 1, ", sent);
         Assert.Contains(", IPv6 4 ", sent);
         Assert.Contains(", DNS 2 ", sent);
+        // An auto-IPv6-only device (op 28) with set flag 3 also shows AutoIP third, sent as 4.
+        sent = Send(d => { d.apfp_op = 28; d.apfp_ipv6_cfg = 5; d.apfp_ipv6_set_flag = 3; }, v => v.IPv6AddressIndex = 2);
+        Assert.Contains(", IPv6 4 ", sent);
         // Without the login's session key the device refuses, and the page gets its status.
         var refused = SettingsPage(Device(Data(flags: 0)), "0123456789ABCDEF0123456789ABCDEF");
         var answer = phone.App.Ui.Run(() => (Task<CommunicationHelper.NetworkSetupResult>)Call(refused, "NetworkParametersChange")).GetAwaiter().GetResult();
