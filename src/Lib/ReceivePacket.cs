@@ -123,13 +123,14 @@ public class ReceivePacket : IDisposable
                 client.JoinMulticastGroup(multiAddr);
             }
 
+            // Set before the task starts, so a Dispose that comes first is not undone.
+            ReceiveLoop = true;
             _ = Task.Run(() =>
             {
                 // The loop runs until Dispose clears ReceiveLoop. Dispose clears it before closing
                 // the socket, so the exception from the closed socket is swallowed and the loop
                 // then exits. Any other failure, including a malformed packet, only drops that
                 // packet. Receive overwrites iep with each sender's endpoint.
-                ReceiveLoop = true;
                 while (ReceiveLoop)
                 {
                     try
