@@ -196,6 +196,11 @@ class PlatformUniqueUtility : IPlatformUniqueUtility
         var cm = (ConnectivityManager?)global::Android.App.Application.Context.GetSystemService(Context.ConnectivityService);
         var wifiNetwork = cm.ActiveNetwork;
         var linkPros = cm.GetLinkProperties(wifiNetwork);
+        // With no active network there are no link properties.
+        if (linkPros == null)
+        {
+            return "";
+        }
         foreach (var ip in linkPros.LinkAddresses)
         {
             var address = ip.Address;
@@ -311,13 +316,18 @@ class PlatformUniqueUtility : IPlatformUniqueUtility
         var cm = (ConnectivityManager?)global::Android.App.Application.Context.GetSystemService(Context.ConnectivityService);
         var wifiNetwork = cm.ActiveNetwork;
         var linkPros = cm.GetLinkProperties(wifiNetwork);
+        // With no active network there are no link properties.
+        if (linkPros == null)
+        {
+            return "";
+        }
         foreach (var ip in linkPros.LinkAddresses)
         {
             var address = ip.Address;
             if (address is Inet4Address)
             {
                 var prefixLength = ip.PrefixLength;
-                subnetMask = new IPAddress(BitConverter.GetBytes(-1 >>> (32 - prefixLength))).ToString();
+                subnetMask = new IPAddress(BitConverter.GetBytes(IPAddress.HostToNetworkOrder(-1 << (32 - prefixLength)))).ToString();
                 break;
             }
         }
@@ -332,7 +342,8 @@ class PlatformUniqueUtility : IPlatformUniqueUtility
 
     public void AppClose()
     {
-        System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
+        // An Android process has no main window to close; the MAUI application quits instead.
+        Microsoft.Maui.Controls.Application.Current.Quit();
     }
 
     public void StatusBarCustomization()

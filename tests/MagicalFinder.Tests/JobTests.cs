@@ -109,6 +109,31 @@ public class JobTests
         phone.OpenDevice(Lan.Router);
         phone.Do("tap Web settings");
         phone.WaitFor("different subnet");
+        phone.Do("answer OK");
+        // Without an IPv4 address the phone has no mask, and the browser opens unchecked.
+        WithPhoneAddress(null, () => { phone.Do("tap Web settings"); phone.WaitFor("[browser] http://192.0.2.1/"); });
+        // In a /27 the WSS (.28) shares the phone's (.10) subnet.
+        phone.OpenDevice(Lan.Wss);
+        WithPhoneAddress("198.51.100.10/27", () => { phone.Do("tap Web settings"); phone.WaitFor("[browser] http://198.51.100.28:8080/"); });
+    }
+
+    /// <summary>Runs the action with this IPv4 address (or none) on the phone's wlan0 in place of its /24.</summary>
+    static void WithPhoneAddress(string address, Action action)
+    {
+        void Ip(string args) => Process.Start("ip", args).WaitForExit();
+        Ip("addr del 198.51.100.10/24 dev wlan0");
+        if (address != null)
+            Ip($"addr add {address} dev wlan0");
+        try
+        {
+            action();
+        }
+        finally
+        {
+            if (address != null)
+                Ip($"addr del {address} dev wlan0");
+            Ip("addr add 198.51.100.10/24 dev wlan0");
+        }
     }
 
     [Fact]
