@@ -159,6 +159,7 @@ namespace MagicalFinder
             //受信データの保存（GetDeviceDetailsのデータはすべて保存します。））
             //------------------------------------
             this.apfp_op = DeviceData.apfp_op;
+            this.apfp_xid = DeviceData.apfp_xid;
             // Field values are copied into this object, so changes made to DeviceData afterwards
             // do not reach it. Strings are shared, but they cannot be changed in place.
             this.apfp_authstatus = DeviceData.apfp_authstatus;

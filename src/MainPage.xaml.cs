@@ -245,10 +245,9 @@ namespace MagicalFinder
                 ViewModel SelectModel = (ViewModel)e.Item;
                 lock (LockObject)
                 {
-                    // Where is lazy, so the lock covers only building the query; First runs it
-                    // outside the lock and throws if the MAC is no longer in the list, which the
-                    // catch only logs.
-                    selectDevice = FindDeviceList.Where(SelectDevice => SelectDevice.apfp_mac == SelectModel.DeviceMACAddress);
+                    // ToList runs the query inside the lock; First throws if the MAC is no longer in
+                    // the list, which the catch only logs.
+                    selectDevice = FindDeviceList.Where(SelectDevice => SelectDevice.apfp_mac == SelectModel.DeviceMACAddress).ToList();
                 }
 
                 Navigation.PushAsync(new DeviceInformationPage(selectDevice.First()));
@@ -286,7 +285,7 @@ namespace MagicalFinder
                 IEnumerable<FindDeviceInfo> selectDevice = null;
                 lock (LockObject)
                 {
-                    selectDevice = FindDeviceList.Where(SelectDevice => SelectDevice.apfp_mac == MACAddrText.Text);
+                    selectDevice = FindDeviceList.Where(SelectDevice => SelectDevice.apfp_mac == MACAddrText.Text).ToList();
                 }
 
                 Navigation.PushAsync(new DeviceInformationPage(selectDevice.First()));

@@ -265,6 +265,9 @@ namespace MagicalFinder.Lib
                         }
                         catch (SocketException)
                         {
+                            // A client that bound but could not join the group is closed here.
+                            client?.Close();
+                            client = null;
                         }
                     }
 
@@ -430,7 +433,7 @@ namespace MagicalFinder.Lib
                         hex += "0";
                     }
                     int j = 0;
-                    for (int i = 0; i < len - 1; i += 2)
+                    for (int i = 0; i < len; i += 2)
                     {
                         sendBuffer[99 + (j++)] = Byte.Parse(hex.Substring(i, 2), System.Globalization.NumberStyles.HexNumber);
                     }
