@@ -68,16 +68,16 @@ public class JobTests
     {
         var home = Directory.CreateTempSubdirectory("phone-").FullName;
         var ns = "mf-alone-test";
-        Process.Start("ip", $"netns add {ns}").WaitForExit();
+        Ip($"netns add {ns}");
         try
         {
-            Process.Start("ip", $"-n {ns} link set lo up").WaitForExit();
+            Ip($"-n {ns} link set lo up");
             var output = RunHost(home, "sleep 2000\nanswer OK\ntap Agree\nsleep 3000\nshow\nquit", ns);
             Assert.Contains("not connected to a network", output);
         }
         finally
         {
-            Process.Start("ip", $"netns del {ns}").WaitForExit();
+            Ip($"netns del {ns}");
         }
     }
 
@@ -117,10 +117,11 @@ public class JobTests
         WithPhoneAddress("198.51.100.10/27", () => { phone.Do("tap Web settings"); phone.WaitFor("[browser] http://198.51.100.28:8080/"); });
     }
 
+    static void Ip(string args) => Process.Start("ip", args).WaitForExit();
+
     /// <summary>Runs the action with this IPv4 address (or none) on the phone's wlan0 in place of its /24.</summary>
     static void WithPhoneAddress(string address, Action action)
     {
-        void Ip(string args) => Process.Start("ip", args).WaitForExit();
         Ip("addr del 198.51.100.10/24 dev wlan0");
         if (address != null)
             Ip($"addr add {address} dev wlan0");
