@@ -19,14 +19,14 @@ public partial class DeviceInformationPage : ContentPage
 
     public DeviceInformationPage(FindDeviceInfo SelectedDevice)
     {
-        (DependencyService.Get<ILoggingService>() as ILoggingService).Info("START", GetType().Name, ".ctor");
+        DependencyService.Get<ILoggingService>().Info("START", GetType().Name, ".ctor");
         try
         {
             Title = AppResources.DeviceInformationTitle;
             InitializeComponent();
 
             this.SelectedDevice = SelectedDevice;
-            bool autoIPv6Only = (DependencyService.Get<IAPFPUtility>() as IAPFPUtility).GetAutoIPv6Only(SelectedDevice.apfp_op);
+            bool autoIPv6Only = DependencyService.Get<IAPFPUtility>().GetAutoIPv6Only(SelectedDevice.apfp_op);
 
             m_ViewData = new DeviceInformationPage.ViewModel
             {
@@ -60,14 +60,14 @@ public partial class DeviceInformationPage : ContentPage
         }
         catch (Exception exception)
         {
-            (DependencyService.Get<ILoggingService>() as ILoggingService).Error(exception.ToString(), GetType().Name, ".ctor");
+            DependencyService.Get<ILoggingService>().Error(exception.ToString(), GetType().Name, ".ctor");
         }
-        (DependencyService.Get<ILoggingService>() as ILoggingService).Info("END", GetType().Name, ".ctor");
+        DependencyService.Get<ILoggingService>().Info("END", GetType().Name, ".ctor");
     }
 
     protected override void OnAppearing()
     {
-        (DependencyService.Get<ILoggingService>() as ILoggingService).Info("START", GetType().Name, "OnAppearing");
+        DependencyService.Get<ILoggingService>().Info("START", GetType().Name, "OnAppearing");
         try
         {
             base.OnAppearing();
@@ -75,31 +75,31 @@ public partial class DeviceInformationPage : ContentPage
         }
         catch (Exception exception)
         {
-            (DependencyService.Get<ILoggingService>() as ILoggingService).Error(exception.ToString(), GetType().Name, "OnAppearing");
+            DependencyService.Get<ILoggingService>().Error(exception.ToString(), GetType().Name, "OnAppearing");
         }
-        (DependencyService.Get<ILoggingService>() as ILoggingService).Info("END", GetType().Name, "OnAppearing");
+        DependencyService.Get<ILoggingService>().Info("END", GetType().Name, "OnAppearing");
     }
 
     private async void WebSettingBtn_Click(object sender, EventArgs e)
     {
-        (DependencyService.Get<ILoggingService>() as ILoggingService).Info("START", GetType().Name, "WebSettingBtn_Click");
+        DependencyService.Get<ILoggingService>().Info("START", GetType().Name, "WebSettingBtn_Click");
         try
         {
             bool sameSubnet = true;
             // An empty or null mask from the platform leaves sameSubnet true, so the browser opens
             // without a subnet check.
-            var subnetMask = (DependencyService.Get<IPlatformUniqueUtility>() as IPlatformUniqueUtility).GetTerminalSubnetMask(SelectedDevice.IPv4Address);
+            var subnetMask = DependencyService.Get<IPlatformUniqueUtility>().GetTerminalSubnetMask(SelectedDevice.IPv4Address);
             if (!string.IsNullOrEmpty(subnetMask))
             {
-                sameSubnet = (DependencyService.Get<ICommonUtility>() as ICommonUtility).CheckDeviceIPv4Address(SelectedDevice.IPv4Address, subnetMask, SelectedDevice.apfp_dev_addr);
+                sameSubnet = DependencyService.Get<ICommonUtility>().CheckDeviceIPv4Address(SelectedDevice.IPv4Address, subnetMask, SelectedDevice.apfp_dev_addr);
             }
 
             if (sameSubnet == true)
             {
                 Uri uri;
-                // On Windows an op value of 22 gets a trailing "/?" on the URL; every other case
+                // On Windows an IP camera (op 22) gets a trailing "/?" on the URL; every other case
                 // uses the bare host and port form.
-                if (SelectedDevice.apfp_op == 22 && DeviceInfo.Platform == DevicePlatform.WinUI)
+                if (SelectedDevice.apfp_op == Shared.APFValue.APF_IPCAM_REPLY && DeviceInfo.Platform == DevicePlatform.WinUI)
                 {
                     uri = new Uri(string.Format("http://{0}:{1}/?", SelectedDevice.apfp_dev_addr, SelectedDevice.apfp_httppt));
                 }
@@ -116,15 +116,15 @@ public partial class DeviceInformationPage : ContentPage
         }
         catch (Exception exception)
         {
-            (DependencyService.Get<ILoggingService>() as ILoggingService).Error(exception.ToString(), GetType().Name, "WebSettingBtn_Click");
+            DependencyService.Get<ILoggingService>().Error(exception.ToString(), GetType().Name, "WebSettingBtn_Click");
         }
-        (DependencyService.Get<ILoggingService>() as ILoggingService).Info("END", GetType().Name, "WebSettingBtn_Click");
+        DependencyService.Get<ILoggingService>().Info("END", GetType().Name, "WebSettingBtn_Click");
     }
 
     // 編集ボタン押下
     private async void IPSettingBtn_Click(object sender, EventArgs e)
     {
-        (DependencyService.Get<ILoggingService>() as ILoggingService).Info("START", GetType().Name, "IPSettingBtn_Click");
+        DependencyService.Get<ILoggingService>().Info("START", GetType().Name, "IPSettingBtn_Click");
         try
         {
             if (PushedNextPage == true)
@@ -144,15 +144,15 @@ public partial class DeviceInformationPage : ContentPage
                 PushedNextPage = false;
                 return;
             }
-            var dlgResult = await (DependencyService.Get<IPlatformUniqueUtility>() as IPlatformUniqueUtility).ShowPasswordDialog(
+            var dlgResult = await DependencyService.Get<IPlatformUniqueUtility>().ShowPasswordDialog(
                 string.Format(AppResources.InputLoginPasswordMessage, m_ViewData.DeviceName),
                 "OK", AppResources.CancelBtnText);
             // Cancelling the dialog releases the guard and logs END itself because it returns
             // before the shared END log at the bottom.
             if (dlgResult.OK == false)
             {
-                (DependencyService.Get<ILoggingService>() as ILoggingService).Trace("PasswordDialog Cancel", GetType().Name, "IPSettingBtn_Click");
-                (DependencyService.Get<ILoggingService>() as ILoggingService).Info("END", GetType().Name, "IPSettingBtn_Click");
+                DependencyService.Get<ILoggingService>().Trace("PasswordDialog Cancel", GetType().Name, "IPSettingBtn_Click");
+                DependencyService.Get<ILoggingService>().Info("END", GetType().Name, "IPSettingBtn_Click");
                 PushedNextPage = false;
                 return;
             }
@@ -174,7 +174,7 @@ public partial class DeviceInformationPage : ContentPage
                 loadingIndicator.IsVisible = true;
                 // Whether the password is sent encoded depends on the device's op value and its
                 // base64 flag, and is decided per attempt.
-                bEncode = (DependencyService.Get<IAPFPUtility>() as IAPFPUtility).CheckEncodeAuthentication(SelectedDevice.apfp_op, SelectedDevice.APFP_BASE64);
+                bEncode = DependencyService.Get<IAPFPUtility>().CheckEncodeAuthentication(SelectedDevice.apfp_op, SelectedDevice.APFP_BASE64);
                 result = await CommunicationHelper.PasswordCheck(SelectedDevice, dlgResult.Password, bEncode);
                 loadingIndicator.IsRunning = false;
                 loadingIndicator.IsVisible = false;
@@ -186,13 +186,13 @@ public partial class DeviceInformationPage : ContentPage
                 // password check is awaited.
                 using (UserDialogs.Instance.Loading(overlay_message))
                 {
-                    bEncode = (DependencyService.Get<IAPFPUtility>() as IAPFPUtility).CheckEncodeAuthentication(SelectedDevice.apfp_op, SelectedDevice.APFP_BASE64);
+                    bEncode = DependencyService.Get<IAPFPUtility>().CheckEncodeAuthentication(SelectedDevice.apfp_op, SelectedDevice.APFP_BASE64);
                     result = await CommunicationHelper.PasswordCheck(SelectedDevice, dlgResult.Password, bEncode);
                 }
             }
             // On success PushedNextPage stays true; OnAppearing clears it when the user returns to
             // this page.
-            if ((DependencyService.Get<IAPFPUtility>() as IAPFPUtility).IsSuccessAuthStatus(result.AuthStatus))
+            if (DependencyService.Get<IAPFPUtility>().IsSuccessAuthStatus(result.AuthStatus))
             {
                 // The page is pushed without awaiting, and it receives the password from the check
                 // result rather than the raw dialog text.
@@ -208,19 +208,19 @@ public partial class DeviceInformationPage : ContentPage
         }
         catch (Exception exception)
         {
-            (DependencyService.Get<ILoggingService>() as ILoggingService).Error(exception.ToString(), GetType().Name, "IPSettingBtn_Click");
+            DependencyService.Get<ILoggingService>().Error(exception.ToString(), GetType().Name, "IPSettingBtn_Click");
             // Any exception also releases the guard, then shows the current platform name in an
             // alert.
             PushedNextPage = false;
             await DisplayAlert("RuntimePlatform", DeviceInfo.Platform.ToString(), "OK");
         }
-        (DependencyService.Get<ILoggingService>() as ILoggingService).Info("END", GetType().Name, "IPSettingBtn_Click");
+        DependencyService.Get<ILoggingService>().Info("END", GetType().Name, "IPSettingBtn_Click");
     }
 
     // マニュアルボタン押下
     private void ManualBtn_Click(object sender, EventArgs e)
     {
-        (DependencyService.Get<ILoggingService>() as ILoggingService).Info("START", GetType().Name, "ManualBtn_Click");
+        DependencyService.Get<ILoggingService>().Info("START", GetType().Name, "ManualBtn_Click");
         try
         {
             // These navigation buttons share the guard with the settings button, so only one page
@@ -236,15 +236,15 @@ public partial class DeviceInformationPage : ContentPage
         }
         catch (Exception exception)
         {
-            (DependencyService.Get<ILoggingService>() as ILoggingService).Error(exception.ToString(), GetType().Name, "ManualBtn_Click");
+            DependencyService.Get<ILoggingService>().Error(exception.ToString(), GetType().Name, "ManualBtn_Click");
         }
-        (DependencyService.Get<ILoggingService>() as ILoggingService).Info("END", GetType().Name, "ManualBtn_Click");
+        DependencyService.Get<ILoggingService>().Info("END", GetType().Name, "ManualBtn_Click");
     }
 
     // ターミナル情報ボタン押下
     private void TerminalInfoBtn_Click(object sender, EventArgs e)
     {
-        (DependencyService.Get<ILoggingService>() as ILoggingService).Info("START", GetType().Name, "TerminalInfoBtn_Click");
+        DependencyService.Get<ILoggingService>().Info("START", GetType().Name, "TerminalInfoBtn_Click");
         try
         {
             if (PushedNextPage == true)
@@ -256,15 +256,15 @@ public partial class DeviceInformationPage : ContentPage
         }
         catch (Exception exception)
         {
-            (DependencyService.Get<ILoggingService>() as ILoggingService).Error(exception.ToString(), GetType().Name, "TerminalInfoBtn_Click");
+            DependencyService.Get<ILoggingService>().Error(exception.ToString(), GetType().Name, "TerminalInfoBtn_Click");
         }
-        (DependencyService.Get<ILoggingService>() as ILoggingService).Info("END", GetType().Name, "TerminalInfoBtn_Click");
+        DependencyService.Get<ILoggingService>().Info("END", GetType().Name, "TerminalInfoBtn_Click");
     }
 
     // バージョンボタン押下
     private void VersionBtn_Click(object sender, EventArgs e)
     {
-        (DependencyService.Get<ILoggingService>() as ILoggingService).Info("START", GetType().Name, "VersionBtn_Click");
+        DependencyService.Get<ILoggingService>().Info("START", GetType().Name, "VersionBtn_Click");
         try
         {
             if (PushedNextPage == true)
@@ -276,9 +276,9 @@ public partial class DeviceInformationPage : ContentPage
         }
         catch (Exception exception)
         {
-            (DependencyService.Get<ILoggingService>() as ILoggingService).Error(exception.ToString(), GetType().Name, "VersionBtn_Click");
+            DependencyService.Get<ILoggingService>().Error(exception.ToString(), GetType().Name, "VersionBtn_Click");
         }
-        (DependencyService.Get<ILoggingService>() as ILoggingService).Info("END", GetType().Name, "VersionBtn_Click");
+        DependencyService.Get<ILoggingService>().Info("END", GetType().Name, "VersionBtn_Click");
     }
 
     /// <summary>
@@ -290,13 +290,13 @@ public partial class DeviceInformationPage : ContentPage
         var deviceStatus = "";
         switch (apfp_authstatus)
         {
-            case 1:
+            case Shared.APFValue.APF_ERR_PASSWORD_WRONG:
                 deviceStatus = AppResources.AuthStatusPasswordWrongMessage;
                 break;
-            case 2:
+            case Shared.APFValue.APF_ERR_TIMEOUT:
                 deviceStatus = AppResources.AuthStatusDeviceTimeoutMessage;
                 break;
-            case 3:
+            case Shared.APFValue.APF_ERR_LOCKED:
                 deviceStatus = AppResources.AuthStatusUserLoginMessage;
                 break;
             default:
