@@ -26,13 +26,13 @@ namespace MagicalFinder.Shared
             
             switch(apfp_op)
             {
-                case (byte)APFValue.APF_REPLY:
-                case (byte)APFValue.APF_RR_REPLY:
-                case (byte)APFValue.APF_RA_REPLY:
-                case (byte)APFValue.APF_WAP_REPLY:
-                case (byte)APFValue.APF_WRT_REPLY:
-                case (byte)APFValue.APF_WCB_REPLY:
-                case (byte)APFValue.APF_WRP_REPLY:
+                case APFValue.APF_REPLY:
+                case APFValue.APF_RR_REPLY:
+                case APFValue.APF_RA_REPLY:
+                case APFValue.APF_WAP_REPLY:
+                case APFValue.APF_WRT_REPLY:
+                case APFValue.APF_WCB_REPLY:
+                case APFValue.APF_WRP_REPLY:
                     // The iOS and Android branches pick the same files. Phones get the base image
                     // and every other idiom gets the _2x variant.
                     if (DeviceInfo.Platform == DevicePlatform.iOS)
@@ -51,9 +51,9 @@ namespace MagicalFinder.Shared
                     }
                     break;
 
-                case (byte)APFValue.APF_LANDISK_REPLY:
-                case (byte)APFValue.APF_NAS_REPLY:
-                case (byte)APFValue.APF_WSS_REPLY:
+                case APFValue.APF_LANDISK_REPLY:
+                case APFValue.APF_NAS_REPLY:
+                case APFValue.APF_WSS_REPLY:
                     if (DeviceInfo.Platform == DevicePlatform.iOS)
                     {
                         imagepath = DeviceInfo.Idiom == DeviceIdiom.Phone ? "storage.png" : "storage_2x.png";
@@ -68,8 +68,8 @@ namespace MagicalFinder.Shared
                     }
                     break;
 
-                case (byte)APFValue.APF_IPCAM_REPLY:
-                case (byte)APFValue.APF_IPCAM2ND_REPLY:
+                case APFValue.APF_IPCAM_REPLY:
+                case APFValue.APF_IPCAM2ND_REPLY:
                     if (DeviceInfo.Platform == DevicePlatform.iOS)
                     {
                         imagepath = DeviceInfo.Idiom == DeviceIdiom.Phone ? "ipcam.png" : "ipcam_2x.png";
@@ -84,11 +84,11 @@ namespace MagicalFinder.Shared
                     }
                     break;
 
-                case (byte)APFValue.APF_RT_REPLY:
-                case (byte)APFValue.APF_STB_REPLY:
-                case (byte)APFValue.APF_IPTUNER_REPLY:
-                case (byte)APFValue.APF_VPNBOX_REPLY:
-                case (byte)APFValue.APF_WIRED_DEVICE_REPLY:
+                case APFValue.APF_RT_REPLY:
+                case APFValue.APF_STB_REPLY:
+                case APFValue.APF_IPTUNER_REPLY:
+                case APFValue.APF_VPNBOX_REPLY:
+                case APFValue.APF_WIRED_DEVICE_REPLY:
                     if (DeviceInfo.Platform == DevicePlatform.iOS)
                     {
                         imagepath = DeviceInfo.Idiom == DeviceIdiom.Phone ? "wired_dev.png" : "wired_dev_2x.png";
@@ -118,22 +118,21 @@ namespace MagicalFinder.Shared
         /// <returns></returns>
         public bool IsSuccessAuthStatus(byte apfp_authstatus)
         {
-            // Despite its name, this holds a success flag, not a path.
-            bool imagepath;
+            bool isSuccess;
 
             switch (apfp_authstatus)
             {
                 // Only APF_SUCCESS (0) counts as success. Wrong password, timeout, locked and busy
                 // all return false.
-                case (byte)APFValue.APF_SUCCESS:
-                    imagepath = true;
+                case APFValue.APF_SUCCESS:
+                    isSuccess = true;
                     break;
                 default:
-                    imagepath = false;
+                    isSuccess = false;
                     break;
             };
 
-            return imagepath;
+            return isSuccess;
         }
 
         /// <summary>
@@ -143,21 +142,21 @@ namespace MagicalFinder.Shared
         /// <returns></returns>
         public bool IsBusyAuthStatus(byte apfp_authstatus)
         {
-            bool imagepath;
+            bool isBusy;
 
             switch (apfp_authstatus)
             {
                 // Only APF_ERR_BUSY (4) counts as busy, so callers can handle it apart from the
                 // other failures.
-                case (byte)APFValue.APF_ERR_BUSY:
-                    imagepath = true;
+                case APFValue.APF_ERR_BUSY:
+                    isBusy = true;
                     break;
                 default:
-                    imagepath = false;
+                    isBusy = false;
                     break;
             };
 
-            return imagepath;
+            return isBusy;
         }
 
         /// <summary>
@@ -172,8 +171,8 @@ namespace MagicalFinder.Shared
             // sent in apfp_base64. Every other code passes the flag through unchanged.
             switch (apfp_op)
             {
-                case (byte)APFValue.APF_LANDISK_REPLY:
-                case (byte)APFValue.APF_WSS_REPLY:
+                case APFValue.APF_LANDISK_REPLY:
+                case APFValue.APF_WSS_REPLY:
                     return true;
                 default:
                     break;
@@ -189,19 +188,19 @@ namespace MagicalFinder.Shared
         /// <returns></returns>
         public bool IsWSSOperationCode(byte apfp_op)
         {
-            bool imagepath;
+            bool isWSS;
 
             switch (apfp_op)
             {
-                case (byte)APFValue.APF_WSS_REPLY:
-                    imagepath = true;
+                case APFValue.APF_WSS_REPLY:
+                    isWSS = true;
                     break;
                 default:
-                    imagepath = false;
+                    isWSS = false;
                     break;
             };
 
-            return imagepath;
+            return isWSS;
         }
 
         /// <summary>
@@ -255,10 +254,10 @@ namespace MagicalFinder.Shared
             {
                 // Repeater, router, RT and VPNBOX devices hide the DHCP server setting. Every
                 // other code, including unknown ones, shows it.
-                case (byte)APFValue.APF_RR_REPLY:
-                case (byte)APFValue.APF_WRT_REPLY:
-                case (byte)APFValue.APF_RT_REPLY:
-                case (byte)APFValue.APF_VPNBOX_REPLY:
+                case APFValue.APF_RR_REPLY:
+                case APFValue.APF_WRT_REPLY:
+                case APFValue.APF_RT_REPLY:
+                case APFValue.APF_VPNBOX_REPLY:
                     isVisible = false;
                     break;
                     
@@ -283,10 +282,10 @@ namespace MagicalFinder.Shared
             {
                 // The same codes hide the default gateway setting. Unknown codes default to
                 // showing it.
-                case (byte)APFValue.APF_RR_REPLY:
-                case (byte)APFValue.APF_WRT_REPLY:
-                case (byte)APFValue.APF_RT_REPLY:
-                case (byte)APFValue.APF_VPNBOX_REPLY:
+                case APFValue.APF_RR_REPLY:
+                case APFValue.APF_WRT_REPLY:
+                case APFValue.APF_RT_REPLY:
+                case APFValue.APF_VPNBOX_REPLY:
                     isVisible = false;
                     break;
 
@@ -310,9 +309,9 @@ namespace MagicalFinder.Shared
             // LANDISK, NAS and WSS allow a device name.
             switch (apfp_op)
             {
-                case (byte)APFValue.APF_LANDISK_REPLY:
-                case (byte)APFValue.APF_NAS_REPLY:
-                case (byte)APFValue.APF_WSS_REPLY:
+                case APFValue.APF_LANDISK_REPLY:
+                case APFValue.APF_NAS_REPLY:
+                case APFValue.APF_WSS_REPLY:
                     isVisible = true;
                     break;
 
@@ -522,8 +521,8 @@ namespace MagicalFinder.Shared
 
             // Only LANDISK and WSS are treated as automatic-only. This feeds the flag 3 mapping in
             // GetIPv6AddressIndex.
-            if (apfp_op == (byte)APFValue.APF_LANDISK_REPLY ||
-                apfp_op == (byte)APFValue.APF_WSS_REPLY)
+            if (apfp_op == APFValue.APF_LANDISK_REPLY ||
+                apfp_op == APFValue.APF_WSS_REPLY)
             {
                 isAutoOnly = true;
             }
