@@ -192,14 +192,14 @@ public class ReceivePacket : IDisposable
 
         switch(Opcode)
         {
-            case 0x00://Discovery
-            case 0x02://Setup
-            case 0x03://Auth
-            case 0x04://UnLock
-            case 0x08://Device Region
-            case 0x09://Set Device Region
-            case 0x01: case 0x05: case 0x06: case 0x07://Discovery reply (device type)
-            case >= 0x10 and <= 0x1D://Discovery reply (device type)
+            case APF_DISCOVERY:
+            case APF_SETUP:
+            case APF_AUTH:
+            case APF_UNLOCK:
+            case APF_QUERY_ADVANCED_DATA://Device Region
+            case APF_SET_ADVANCED_DATA://Set Device Region
+            case APFValue.APF_REPLY: case APFValue.APF_RR_REPLY: case APFValue.APF_RA_REPLY: case APFValue.APF_LANDISK_REPLY://Discovery reply (device type)
+            case >= APFValue.APF_WAP_REPLY and <= APFValue.APF_IPCAM2ND_REPLY://Discovery reply (device type)
 
                 APFPStruct stApfp = new APFPStruct();
 
