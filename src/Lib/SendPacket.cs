@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
-using System.Text;
 
 #if NOT_MAUI
 namespace MagicalFinder
@@ -131,7 +130,7 @@ namespace MagicalFinder.Lib
             string cnonce;
             do
             {
-                cnonce = Guid.NewGuid().ToString().Replace("-", "").ToString().Substring(0, 16);
+                cnonce = Guid.NewGuid().ToString().Replace("-", "").Substring(0, 16);
             } while (_LastCnonce == cnonce);
             _LastCnonce = cnonce;
             return _LastCnonce;
@@ -402,7 +401,7 @@ namespace MagicalFinder.Lib
                 sendBuffer[35] = BitConverter.GetBytes((ushort)IPAddress.HostToNetworkOrder((short)apfp_adv_method))[1];
             }
             if (apfp_op == APF_QUERY_ADVANCED_DATA || apfp_op == APF_SET_ADVANCED_DATA)
-                sendBuffer[36] = (byte)(apfp_adv_mode);
+                sendBuffer[36] = apfp_adv_mode;
 
             if (apfp_op == APF_SET_ADVANCED_DATA && apfp_adv_data != null)
             {

@@ -107,7 +107,7 @@ namespace MagicalFinder.Shared
                 arrbytMACAddress[4],
                 arrbytMACAddress[5]);
             // Always yields exactly one address.
-            return new List<string> { mac }.Select(a => { return a; });
+            return new List<string> { mac };
         }
 
         /// <summary>
