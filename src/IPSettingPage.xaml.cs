@@ -404,18 +404,18 @@ public partial class IPSettingPage : ContentPage
 				return;
 			}
 
-			string? motion = null;
+			string? resultMessage = null;
 			// Setup can succeed while authentication fails. The auth status then decides which
 			// message is shown.
 			if (DependencyService.Get<IAPFPUtility>().IsSuccessAuthStatus(authStatus))
 			{
-				motion = AppResources.NetworkSettingSuccessMessage;
+				resultMessage = AppResources.NetworkSettingSuccessMessage;
 			}
 			else
 			{
-				motion = ConvertAuthStatusString(authStatus);
+				resultMessage = ConvertAuthStatusString(authStatus);
 			}
-			await DisplayAlert("", motion, "OK");
+			await DisplayAlert("", resultMessage, "OK");
 
 			Navigation.PopToRootAsync();
 			// Set after the pop so that the root page starts searching for devices again.
@@ -725,7 +725,7 @@ public partial class IPSettingPage : ContentPage
 			var res = CheckIPAddress(m_ViewData.IPv4Address, AppIPAddress, m_ViewData.IPv4SubnetMask, m_ViewData.IPv4DefaultGateway, ref ErrMessage);
 			// Result 7 maps to the different-gateway-network message. It is not treated as a
 			// failure: validation goes on, and the message is kept for the caller.
-			if (res == 7)
+			if (res == (byte)Shared.IPAddressCheckCode.INVALID_GATEWAY)
 			{
 				DependencyService.Get<ILoggingService>().Error("CheckIPAddress Failed", this.GetType().Name, nameof(CheckInputParameters));
 				DependencyService.Get<ILoggingService>().Info("END false", this.GetType().Name, nameof(CheckInputParameters));
